@@ -48,8 +48,10 @@ namespace PrintReceiver
                         }
                         else if (20 < bmp.Height)
                         {
-                            // Jumps y past the middle rows so they are never scanned.
-                            y += (bmp.Height - 20);
+                            // Jumps y past the middle rows so they are never scanned, and leaves the
+                            // x loop so the scan resumes at the start of row Height-10.
+                            y = bmp.Height - 11;
+                            break;
                         }
                     }
                 }
