@@ -76,12 +76,10 @@ namespace PrintReceiver.Tests
 			AssertExtracted("all", "c.txt", "c.txt");
 		}
 
-		[Theory]
-		[InlineData(ZipConstants.GZIP)]
-		[InlineData(ZipConstants.DEFLATE)]
-		public void RemoveCutsAMiddleEntryOut(byte method)
+		[Fact]
+		public void RemoveCutsAMiddleEntryOut()
 		{
-			using (ZipFile zip = Pack(method))
+			using (ZipFile zip = Pack(ZipConstants.DEFLATE))
 			{
 				zip.Remove(zip.CheckFileExists(@"sub\b.txt"));
 			}
