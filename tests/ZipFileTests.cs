@@ -79,10 +79,14 @@ namespace PrintReceiver.Tests
 		[Fact]
 		public void RemoveCutsAMiddleEntryOut()
 		{
+			long length;
 			using (ZipFile zip = Pack(ZipConstants.DEFLATE))
 			{
+				ZipEntry b = zip.Entries[1];
+				length = new FileInfo(ppg).Length - 30 - b.NameLength - b.CompressedSize;
 				zip.Remove(zip.CheckFileExists(@"sub\b.txt"));
 			}
+			Assert.Equal(length, new FileInfo(ppg).Length);
 			using (ZipFile zip = new ZipFile(ppg))
 			{
 				Assert.Equal(new[] { "a.txt", "c.txt" }, zip.Entries.ConvertAll(e => e.Name));
