@@ -32,6 +32,8 @@ namespace PrintReceiver
             catch (System.IO.IOException)
             {
                 ZipConstants.ShowError("An IO error has occured");
+                Close();
+                throw;
             }
         }
 
@@ -52,10 +54,14 @@ namespace PrintReceiver
 			catch (System.IO.IOException)
 			{
                 ZipConstants.ShowError("Error opening the file");
+                Close();
+                throw;
 			}
             catch (System.ArgumentOutOfRangeException)
             {
                 ZipConstants.ShowError("Trying to read a corrupted ppg file");
+                Close();
+                throw;
             }
 		}
 

@@ -96,7 +96,7 @@ namespace PrintReceiver.Tests
 		}
 
 		[Fact]
-		public void CorruptedArchivesAndBadIndexesAreReported()
+		public void CorruptedOrMissingArchivesAndBadIndexesAreReported()
 		{
 			Pack(ZipConstants.GZIP).Close();
 			byte[] data = File.ReadAllBytes(ppg);
@@ -113,9 +113,11 @@ namespace PrintReceiver.Tests
 
 			data[2] = 5;
 			File.WriteAllBytes(ppg, data);
-			new ZipFile(ppg).Close();
+			Assert.Throws<ArgumentOutOfRangeException>(() => new ZipFile(ppg));
+			Assert.Throws<FileNotFoundException>(() => new ZipFile(Path.Combine(dir, "missing.ppg")));
+			Assert.Throws<DirectoryNotFoundException>(() => new ZipFile(Path.Combine(dir, "no", "new.ppg"), ZipConstants.GZIP, FileMode.Create));
 			Assert.Equal(new[] { "CRC error in c.txt", "Argument out of rangeexception", "Argument out of rangeexception",
-				"Trying to read a corrupted ppg file", "" }, errors.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.None));
+				"Trying to read a corrupted ppg file", "Error opening the file", "An IO error has occured", "" }, errors.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.None));
 		}
 
 		[Fact]
