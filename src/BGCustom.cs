@@ -15,7 +15,7 @@ namespace PrintReceiver
         {
             bool isChange = false;
             string work = Path.ChangeExtension(srcFile, ".work");
-            File.Copy(srcFile, work);
+            File.Copy(srcFile, work, true);
 
             using (FileStream fs = new FileStream(work, FileMode.Open))
             using (Bitmap bmp = (Bitmap)Image.FromStream(fs, false, false))
