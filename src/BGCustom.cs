@@ -67,7 +67,7 @@ namespace PrintReceiver
 
         unsafe void ChangePixel(BitmapData bmp, int x, int y)
         {
-            byte* ptr = (byte*)(void*)bmp.Scan0;
+            byte* ptr = (byte*)bmp.Scan0;
             int Offset = x * 3 + bmp.Stride * y;
             // Each channel drops by one, turning white 255 into 254.
             ptr[Offset + 0] = (byte)(ptr[Offset + 0] - 1);
@@ -81,7 +81,7 @@ namespace PrintReceiver
             {
                 return;
             }
-            byte* ptr = (byte*)(void*)bmp.Scan0;
+            byte* ptr = (byte*)bmp.Scan0;
             int Offset = x * 3 + bmp.Stride * y;
             ptr[Offset + 0] = (byte)(ptr[Offset + 0] - 1);
             ptr[Offset + 1] = (byte)(ptr[Offset + 1] - 1);
@@ -90,7 +90,7 @@ namespace PrintReceiver
 
         unsafe bool IsWhitePixel(BitmapData bmp, int x, int y)
         {
-            byte* ptr = (byte*)(void*)bmp.Scan0;
+            byte* ptr = (byte*)bmp.Scan0;
             int Offset = x * 3 + bmp.Stride * y;
             byte b = ptr[Offset + 0];
             byte g = ptr[Offset + 1];

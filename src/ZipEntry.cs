@@ -53,7 +53,7 @@ namespace PrintReceiver
         return nameLength;
       }
       set {
-        if(value>(ushort)System.Int16.MaxValue)
+        if(value>System.Int16.MaxValue)
           throw new ArgumentOutOfRangeException();
         nameLength = value;
       }
@@ -121,7 +121,7 @@ namespace PrintReceiver
         return compressedSize;
       }
       set {
-        if(value>(uint)System.Int32.MaxValue)
+        if(value>System.Int32.MaxValue)
           throw new ArgumentOutOfRangeException();
         this.compressedSize = value;
       }

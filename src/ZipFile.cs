@@ -73,7 +73,7 @@ namespace PrintReceiver
 			int offset = 3;
 			for(int i = 0;i<index-1; i++)
 			{
-				ZipEntry entry = (ZipEntry) zipEntries[i];
+				ZipEntry entry = zipEntries[i];
 				offset = offset + 30 + entry.NameLength + entry.CompressedSize;
 			}
 			return offset;
@@ -103,7 +103,7 @@ namespace PrintReceiver
                 ZipConstants.ShowError("Argument out of rangeexception");
 				return;
 			}
-			thisReader.Extract((ZipEntry)zipEntries[index],GetOffset(index+1),path);
+			thisReader.Extract(zipEntries[index],GetOffset(index+1),path);
 		}
 
 		public void ExtractAll(string path)
