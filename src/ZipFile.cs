@@ -24,9 +24,7 @@ namespace PrintReceiver
                 thisWriter.Method = method;
                 thisWriter.WriteSuperHeader(0x0000, method);
 				
-                string newName  = Path.GetFileNameWithoutExtension(zipName);
-                newName = @"\" + newName;
-                thisReader      = new ZipReader  (baseStream, newName);
+                thisReader      = new ZipReader  (baseStream, @"\" + Path.GetFileNameWithoutExtension(zipName));
                 zipEntries      = thisReader.GetAllEntries();
             }
             catch (System.IO.IOException)
@@ -45,9 +43,7 @@ namespace PrintReceiver
 				baseStream      = new System.IO.FileStream(zipName,FileMode.Open,FileAccess.Read);
 				thisWriter      = new ZipWriter(baseStream);
 
-                string newName  = Path.GetFileNameWithoutExtension(zipName);
-                newName = @"\" + newName;
-                thisReader      = new ZipReader  (baseStream, newName);
+                thisReader      = new ZipReader  (baseStream, @"\" + Path.GetFileNameWithoutExtension(zipName));
                 zipEntries      = thisReader.GetAllEntries();
 				thisWriter.Method = thisReader.Method;
 			}
