@@ -47,7 +47,7 @@ namespace PrintReceiver
         public int landscape
         {
             get { return m_landscape ? 1 : 0; }
-            set { m_landscape = ((1 == value) ? true : false); }
+            set { m_landscape = (1 == value); }
         }
         public bool hidden
         {
