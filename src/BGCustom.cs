@@ -75,7 +75,7 @@ namespace PrintReceiver
             ptr[Offset + 2] = (byte)(ptr[Offset + 2] - 1);
         }
 
-        unsafe void ChangePixel2(BitmapData bmp, int x, int y)
+        unsafe void ChangeWhitePixel(BitmapData bmp, int x, int y)
         {
             if (!IsWhitePixel(bmp, x, y))
             {
